@@ -233,7 +233,7 @@ public class GameManager : MonoBehaviour
                 // Update the username if there was a recent change
                 UpdatePlayerUsername();
             },
-            onFailure: error =>
+            onError: error =>
             {
                 Debug.LogError($"Failed to upload offline scores: {error}");
                 // If queued scores fail, the current score joins the queue rather than being sent

@@ -32,7 +32,9 @@ public class OfflineScoreData
 /// </summary>
 public class OfflineScoreManager : MonoBehaviour
 {
-    private string filePath;
+    // Worked out on use, so GameManager.Awake can delete the file on a fresh install before this
+    // component has started.
+    private string filePath => Path.Combine(Application.persistentDataPath + "/data/", ScoreFileName);
     private const string ScoreFileName = "offlineScores.json";
 
     void Awake()
@@ -42,13 +44,6 @@ public class OfflineScoreManager : MonoBehaviour
         {
             Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "data"));
         }
-    }
-
-    void Start()
-    {
-        // filePath stays null until Start has run, so appending, loading or uploading scores must
-        // not happen before then.
-        filePath = Path.Combine(Application.persistentDataPath + "/data/", ScoreFileName);
     }
 
     // Function to append a score to the offline scores file
