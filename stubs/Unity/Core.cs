@@ -133,6 +133,8 @@ namespace UnityEngine
         private static Dictionary<string, object> values;
         private static string loadedFrom;
 
+        internal static void Forget() => loadedFrom = null;
+
         private static string FilePath => Path.Combine(Application.persistentDataPath, "playerprefs.json");
 
         private static Dictionary<string, object> Values
