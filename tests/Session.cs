@@ -72,7 +72,7 @@ public sealed class Session : IDisposable
             if (item != null) MoveUnder(binFor(item), item);
             Do("wait 0.25");
         }
-        Assert.True(until(), "the game did not get there in time");
+        Assert.True(until(), "the game did not get there in time\n" + Screen);
     }
 
     public static string Right(Item item) => item.IsTrash() ? item.GetTrashType() : "Basket";
