@@ -56,20 +56,23 @@ public sealed class Session : IDisposable
 
     public float BinX(string bin) => Engine.Live().First(g => g.name == bin && g.GetComponent<Collider2D>() != null).transform.position.x;
 
-    /// <summary>Swaps bin under the item's column, unless it stands there already.</summary>
-    public void MoveUnder(string bin, Item item)
-    {
-        string under = Scenes.BinNames.First(b => Math.Abs(BinX(b) - item.transform.position.x) < 0.1f);
-        if (under != bin) Do("click " + bin, "click " + under);
-    }
-
-    /// <summary>Plays up to the given seconds, putting under the lowest falling item the bin that binFor names.</summary>
+    /// <summary>
+    /// Plays up to the given seconds, putting under each falling item, lowest first, the bin that
+    /// binFor names, unless a lower item needs one of the two bins.
+    /// </summary>
     public void Play(float seconds, Func<Item, string> binFor, Func<bool> until)
     {
         for (float t = 0f; t < seconds && !until(); t += 0.25f)
         {
-            Item item = Items.Where(i => i.transform.position.y > -3.9f && !i.IsRebounce()).OrderBy(i => i.transform.position.y).FirstOrDefault();
-            if (item != null) MoveUnder(binFor(item), item);
+            var placed = new List<string>();
+            foreach (Item item in Items.OrderBy(i => i.transform.position.y))
+            {
+                string under = Scenes.BinNames.First(b => Math.Abs(BinX(b) - item.transform.position.x) < 0.1f);
+                string bin = item.transform.position.y < -3.9f || item.IsRebounce() ? under : binFor(item);
+                if (bin != under && !placed.Contains(bin) && !placed.Contains(under)) Do("click " + bin, "click " + under);
+                placed.Add(bin);
+                placed.Add(under);
+            }
             Do("wait 0.25");
         }
         Assert.True(until(), "the game did not get there in time\n" + Screen);
