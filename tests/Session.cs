@@ -56,6 +56,13 @@ public sealed class Session : IDisposable
 
     public float BinX(string bin) => Engine.Live().First(g => g.name == bin && g.GetComponent<Collider2D>() != null).transform.position.x;
 
+    /// <summary>Swaps the bin under the item's column for this one, unless it stands there already.</summary>
+    public void MoveUnder(string bin, Item item)
+    {
+        string under = Scenes.BinNames.First(b => Math.Abs(BinX(b) - item.transform.position.x) < 0.1f);
+        if (under != bin) Do("click " + bin, "click " + under);
+    }
+
     /// <summary>
     /// Plays up to the given seconds, putting under each falling item, lowest first, the bin that
     /// binFor names, unless a lower item needs one of the two bins.
@@ -69,7 +76,7 @@ public sealed class Session : IDisposable
             {
                 string under = Scenes.BinNames.First(b => Math.Abs(BinX(b) - item.transform.position.x) < 0.1f);
                 string bin = item.transform.position.y < -3.9f || item.IsRebounce() ? under : binFor(item);
-                if (bin != under && !placed.Contains(bin) && !placed.Contains(under)) Do("click " + bin, "click " + under);
+                if (!placed.Contains(bin) && !placed.Contains(under)) MoveUnder(bin, item);
                 placed.Add(bin);
                 placed.Add(under);
             }
