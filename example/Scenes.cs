@@ -32,6 +32,9 @@ public static class Scenes
 
     public static AudioMixer Mixer { get; private set; }
 
+    private const string Overview = "RECYCLING: paper, cartons, cans, packaging. RETURNABLES: bottles and cans with a deposit. "
+        + "COMPOST: food and plants. GARBAGE: everything else. BASKET: catches power-ups.";
+
     private static readonly string[] PowerUps = { "Trampoline", "Hourglass", "Grabber" };
 
     public static void Register()
@@ -75,22 +78,9 @@ public static class Scenes
         GameObject[] powerUpIcons = PowerUps.Select(p => Picture(p + "Icon", canvas, false)).ToArray();
         GameObject dimm = Picture("Dim", canvas, false);
 
-        GameObject pauseMenu = Make("PauseMenu", canvas, 0f, 2f, false);
-        Text("Paused", pauseMenu.transform, "PAUSED", 0f, 4f);
-        Button("Resume", pauseMenu.transform, 0f, 2f, ui.Resume, click);
-        Button("Home", pauseMenu.transform, 0f, 0f, ui.Home, click);
-        GameObject pauseMusic = SoundButton("Music", pauseMenu.transform, -2f, ui.MusicButton, click);
-        GameObject pauseEffects = SoundButton("SoundEffects", pauseMenu.transform, 2f, ui.SoundEffectsButton, click);
+        (GameObject pauseMusic, GameObject pauseEffects, Transform gameOverMenu) = Menus(ui, canvas, ui.Resume, ui.Home, ui.MusicButton, ui.SoundEffectsButton, ui.Restart, click);
         GameObject infoButton = Button("Info", canvas, 0f, -8f, ui.InfoDuringGame, click, false);
-
-        GameObject gameOverMenu = Make("GameOverMenu", canvas, 0f, 2f, false);
-        TextMeshProUGUI message = Text("Message", gameOverMenu.transform, "", 0f, 5f);
-        TextMeshProUGUI finalScore = Text("FinalScore", gameOverMenu.transform, "", 0f, 4f);
-        TextMeshProUGUI highScore = Text("HighScore", gameOverMenu.transform, "", 0f, 3f);
-        TextMeshProUGUI totalTrash = Text("TotalTrash", gameOverMenu.transform, "", 0f, 2f);
-        TextMeshProUGUI motivation = Text("Motivation", gameOverMenu.transform, "", 0f, 1f);
-        Button("Restart", gameOverMenu.transform, -2f, -1f, ui.Restart, click);
-        Button("Home", gameOverMenu.transform, 2f, -1f, ui.Home, click);
+        TextMeshProUGUI motivation = Text("Motivation", gameOverMenu, "", 0f, 1f);
 
         GameObject startMenu = Make("StartMenu", canvas, 0f, 0f);
         Text("Title", startMenu.transform, "SORT THE TRASH", 0f, 6f).gameObject.AddComponent<TextEffect>();
@@ -106,7 +96,7 @@ public static class Scenes
         GameObject[] milestones = MilestoneTargets.Select((target, i) => Milestone(i, target, canvas)).ToArray();
 
         GameObject infoScreen = Make("InfoScreen", canvas, 0f, 0f, false);
-        Text("Overview", infoScreen.transform, "RECYCLING: paper, cartons, cans, packaging. RETURNABLES: bottles and cans with a deposit. COMPOST: food and plants. GARBAGE: everything else. BASKET: catches power-ups.", 0f, 2f);
+        Text("Overview", infoScreen.transform, Overview, 0f, 2f);
         GameObject tutorialButton = Button("Tutorial", canvas, 0f, -8f, ui.Tutorial, click, false);
         GameObject backToGame = Button("Back", canvas, 0f, -8f, ui.BackToGame, click, false);
 
@@ -140,8 +130,7 @@ public static class Scenes
         SetTrashManager(trashManager, spawnY, textX, pauseX, containers, items, pauseButton, powerUpIcons);
         SetAll(ui, ("homeButtonX", homeX), ("viewButtonX", viewX), ("textX", textX), ("pauseButtonX", pauseX),
             ("tutorialButtonX", tutorialX), ("canvas", canvas.gameObject), ("pauseButton", pauseButton), ("ingameScore", score),
-            ("dimm", dimm), ("pauseMenu", pauseMenu), ("gameOverMenu", gameOverMenu), ("messageText", message),
-            ("scoreText", finalScore), ("highScoreText", highScore), ("totalScoreText", totalTrash), ("container", bins),
+            ("dimm", dimm), ("container", bins),
             ("startMenu", startMenu), ("homeButton", homeButton), ("viewButton", viewButton), ("milestoneButtons", milestones),
             ("milestoneTitle", milestoneTitle), ("infoScreen", infoScreen), ("items", items), ("infoButton", infoButton),
             ("backToGameButton", backToGame), ("settingsScreen", settings), ("motivationalText", motivation),
@@ -181,34 +170,39 @@ public static class Scenes
         GameObject[] powerUpIcons = PowerUps.Select(p => Picture(p + "Icon", canvas, false)).ToArray();
         GameObject dimm = Picture("Dim", canvas, false);
 
-        GameObject pauseMenu = Make("PauseMenu", canvas, 0f, 2f, false);
-        Text("Paused", pauseMenu.transform, "PAUSED", 0f, 4f);
-        Button("Resume", pauseMenu.transform, 0f, 2f, ui.Resume, click);
-        Button("Home", pauseMenu.transform, 0f, 0f, ui.Home, click);
-        GameObject music = SoundButton("Music", pauseMenu.transform, -2f, ui.MusicButton, click);
-        GameObject effects = SoundButton("SoundEffects", pauseMenu.transform, 2f, ui.SoundEffectsButton, click);
+        (GameObject music, GameObject effects, _) = Menus(ui, canvas, ui.Resume, ui.Home, ui.MusicButton, ui.SoundEffectsButton, ui.Restart, click);
         GameObject overviewButton = Button("Overview", canvas, 4f, -8f, ui.InfoDuringGame, click, false);
         GameObject overview = Make("OverviewScreen", canvas, 0f, 0f, false);
-        Text("Overview", overview.transform, "RECYCLING: paper, cartons, cans, packaging. RETURNABLES: bottles and cans with a deposit. COMPOST: food and plants. GARBAGE: everything else. BASKET: catches power-ups.", 0f, 2f);
+        Text("Overview", overview.transform, Overview, 0f, 2f);
         GameObject backToGame = Button("Back", canvas, 4f, -8f, ui.BackToGame, click, false);
-
-        GameObject gameOverMenu = Make("GameOverMenu", canvas, 0f, 2f, false);
-        TextMeshProUGUI message = Text("Message", gameOverMenu.transform, "", 0f, 5f);
-        TextMeshProUGUI finalScore = Text("FinalScore", gameOverMenu.transform, "", 0f, 4f);
-        TextMeshProUGUI highScore = Text("HighScore", gameOverMenu.transform, "", 0f, 3f);
-        TextMeshProUGUI totalTrash = Text("TotalTrash", gameOverMenu.transform, "", 0f, 2f);
-        Button("Restart", gameOverMenu.transform, -2f, -1f, ui.Restart, click);
-        Button("Home", gameOverMenu.transform, 2f, -1f, ui.Home, click);
 
         Set(tutorialManager, "backgrounds", new[] { background });
         Set(switchingHandler, "containers", containers);
         SetTrashManager(trashManager, spawnY, textX, pauseX, containers, items, pauseButton, powerUpIcons);
         SetAll(ui, ("centerText", tutorialTexts[0]), ("topText", tutorialTexts[1]), ("bottomText", tutorialTexts[2]),
-            ("dimming", dimming), ("pauseButton", pauseButton), ("ingameScore", score), ("dimm", dimm), ("pauseMenu", pauseMenu),
-            ("gameOverMenu", gameOverMenu), ("messageText", message), ("scoreText", finalScore), ("highScoreText", highScore),
-            ("totalScoreText", totalTrash), ("container", bins), ("items", items), ("infoButton", overviewButton),
+            ("dimming", dimming), ("pauseButton", pauseButton), ("ingameScore", score), ("dimm", dimm), ("container", bins), ("items", items), ("infoButton", overviewButton),
             ("backToGameButton", backToGame), ("overview", overview), ("musicButtons", new[] { music }),
             ("soundEffectsButtons", new[] { effects }));
+    }
+
+    /// <summary>The pause menu and the game over screen, bound under the same field names in both scenes.</summary>
+    private static (GameObject music, GameObject effects, Transform gameOverMenu) Menus(MonoBehaviour ui, Transform canvas, UnityAction resume,
+        UnityAction home, Action<GameObject> music, Action<GameObject> effects, UnityAction restart, UnityAction click)
+    {
+        GameObject pauseMenu = Make("PauseMenu", canvas, 0f, 2f, false);
+        Text("Paused", pauseMenu.transform, "PAUSED", 0f, 4f);
+        Button("Resume", pauseMenu.transform, 0f, 2f, resume, click);
+        Button("Home", pauseMenu.transform, 0f, 0f, home, click);
+        GameObject musicButton = SoundButton("Music", pauseMenu.transform, -2f, music, click);
+        GameObject effectsButton = SoundButton("SoundEffects", pauseMenu.transform, 2f, effects, click);
+
+        GameObject gameOverMenu = Make("GameOverMenu", canvas, 0f, 2f, false);
+        SetAll(ui, ("pauseMenu", pauseMenu), ("gameOverMenu", gameOverMenu), ("messageText", Text("Message", gameOverMenu.transform, "", 0f, 5f)),
+            ("scoreText", Text("FinalScore", gameOverMenu.transform, "", 0f, 4f)), ("highScoreText", Text("HighScore", gameOverMenu.transform, "", 0f, 3f)),
+            ("totalScoreText", Text("TotalTrash", gameOverMenu.transform, "", 0f, 2f)));
+        Button("Restart", gameOverMenu.transform, -2f, -1f, restart, click);
+        Button("Home", gameOverMenu.transform, 2f, -1f, home, click);
+        return (musicButton, effectsButton, gameOverMenu.transform);
     }
 
     private static Transform MakeCanvas()
