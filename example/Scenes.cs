@@ -30,7 +30,8 @@ public static class Scenes
         "Pencil:Garbage", "Scissors:Recycling",
     };
 
-    public static AudioMixer Mixer { get; private set; }
+    // One mixer asset, as in Unity, that every AudioManager built points at.
+    public static readonly AudioMixer Mixer = new AudioMixer();
 
     private const string Overview = "RECYCLING: paper, cartons, cans, packaging. RETURNABLES: bottles and cans with a deposit. "
         + "COMPOST: food and plants. GARBAGE: everything else. BASKET: catches power-ups.";
@@ -215,7 +216,6 @@ public static class Scenes
 
     private static void MakeAudioManager()
     {
-        Mixer = new AudioMixer();
         AudioMixerGroup music = new AudioMixerGroup(Mixer), effects = new AudioMixerGroup(Mixer);
         string[] names = new[] { "gameOver", "wrong", "grabber", "powerUp", "trampoline", "ticking", "select", "switch", "unselect", "locked", "click" }
             .Concat(Enumerable.Range(1, 20).Select(i => "impact" + i)).ToArray();

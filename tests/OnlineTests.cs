@@ -21,10 +21,12 @@ public class OnlineTests
     public void ScoresAreUploadedOnlineAndQueuedOffline()
     {
         using var game = new Session(withServer: true);
+        game.Do("wait 0.5", "offline", "click Settings", "type Username Offline1", "online", "click Home");
+        Assert.Equal(1, PlayerPrefs.GetInt("ChangeUsername"));
         game.PlayToGameOver(2);
         JsonElement entry = Board(game, "AllTime").EnumerateArray().Single();
         Assert.Equal(2, entry.GetProperty("TotalScore").GetInt32());
-        Assert.Equal(PlayerPrefs.GetString("Username"), entry.GetProperty("Username").GetString());
+        Assert.Equal("Offline1", entry.GetProperty("Username").GetString());
         Assert.Equal(0, PlayerPrefs.GetInt("ChangeUsername"));
 
         game.Do("offline", "click Home");

@@ -76,5 +76,7 @@ public class TutorialTests
         game.Play(60f, Session.Wrong, () => game.Screen.Contains("button Restart"));
         game.Do("click Home", "wait 0.1");
         Assert.Contains("button Play", game.Screen);
+        game.Do("click Settings", "click Music");
+        Assert.Contains("mixer: Music Volume -80 dB, SoundEffects Volume -80 dB", game.Screen);
     }
 }

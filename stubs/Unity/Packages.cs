@@ -108,8 +108,8 @@ namespace TMPro
 namespace UnityEngine.Networking
 {
     /// <summary>
-    /// Real HTTP, finished before the next frame. The setting GAME_SERVER_URL, when set, replaces
-    /// the scheme, host and port of every request's address.
+    /// Real HTTP, finished before the next frame; with the network off it fails to connect. The
+    /// setting GAME_SERVER_URL, when set, replaces the scheme, host and port of every request's address.
     /// </summary>
     public class UnityWebRequest : IDisposable
     {
@@ -148,6 +148,7 @@ namespace UnityEngine.Networking
         {
             try
             {
+                if (Application.internetReachability == NetworkReachability.NotReachable) throw new HttpRequestException();
                 using HttpResponseMessage response = client.Send(request);
                 downloadHandler.text = new StreamReader(response.Content.ReadAsStream()).ReadToEnd();
                 result = response.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
