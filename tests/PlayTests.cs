@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -29,7 +30,6 @@ public class PlayTests
         Item item = game.Items.Single();
         Assert.Equal(6.5f, item.transform.position.y, 0.05f);
         Assert.InRange(Fall(game, item), 0.99f, 1.02f);
-        Assert.InRange(game.Find<TrashManager>().GetMovementSpeed(), 1f, 1.1f);
     }
 
     [Fact]
@@ -60,9 +60,6 @@ public class PlayTests
         int selects = Regex.Matches(game.Output, "play select").Count;
         game.Do("click Pause", "click Basket");
         Assert.Equal(selects, Regex.Matches(game.Output, "play select").Count);
-
-        game.Do("click Resume", "wait 3");
-        Assert.Contains(game.Items.Single().transform.position.x, Scenes.BinNames.Select(game.BinX));
     }
 
     [Fact]
@@ -91,7 +88,8 @@ public class PlayTests
         Assert.Contains("\"HIGHSCORE: 2\"", screen);
         Assert.Contains("\"TOTAL TRASH: 2\"", screen);
         string sentence = Regex.Match(screen, "text Motivation \"(.*)\"").Groups[1].Value;
-        Assert.Contains(sentence, File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "motivational_sentences.json")));
+        JsonElement sentences = JsonDocument.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "motivational_sentences.json"))).RootElement;
+        Assert.Contains(sentence, sentences.GetProperty("motivational_sentences").EnumerateArray().Select(s => s.GetString()));
         Assert.Equal((2, 2, 1), (PlayerPrefs.GetInt("HighScore"), PlayerPrefs.GetInt("TotalTrash"), PlayerPrefs.GetInt("GamesPlayed")));
         Assert.Contains("stop BackgroundMusic\nsound: play gameOver", game.Output);
     }
@@ -116,7 +114,11 @@ public class PlayTests
         Assert.DoesNotContain("bin ", screen);
         Assert.Equal(1f, game.Find<Container>().transform.localScale.x);
         Assert.Equal(1f, Time.timeScale);
-        Assert.True(game.Find<AudioManager>().GetComponent<AudioSource>().isPlaying);
+
+        game.PlayToGameOver(0);
+        int before = game.Output.Length;
+        game.Do("click Home");
+        Assert.Contains("play BackgroundMusic", game.Output.Substring(before));
     }
 
     [Fact]

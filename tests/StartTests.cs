@@ -53,7 +53,9 @@ public class StartTests
         game.Do("wait 6");
         Assert.Equal("", PlayerPrefs.GetString("PlayerID"));
 
-        game.Do("online", "wait 5.1");
+        game.Do("online", "wait 3");
+        Assert.Equal("", PlayerPrefs.GetString("PlayerID"));
+        game.Do("wait 2.1");
         Assert.NotEqual("", PlayerPrefs.GetString("PlayerID"));
     }
 }

@@ -239,17 +239,13 @@ namespace UnityEngine
         public bool loop;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
 
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
             Console.WriteLine("sound: play " + clip?.name);
         }
 
         public void Stop()
         {
-            isPlaying = false;
             Console.WriteLine("sound: stop " + clip?.name);
         }
     }
