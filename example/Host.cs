@@ -68,7 +68,7 @@ public static class Host
 
     private static GameObject Find(string name)
     {
-        GameObject found = Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        GameObject found = GameObject.Find(name);
         if (found == null) Console.WriteLine("nothing active is called " + name);
         return found;
     }

@@ -128,7 +128,7 @@ public static class Scenes
         Set(usernameHandler, "usernameInputField", username);
         Set(leaderboardManager, "leaderboardEntryPrefab", entryPrefab);
         Set(leaderboardManager, "leaderboardEntryParent", entriesParent);
-        SetTrashManager(trashManager, spawnY, textX, pauseX, containers, items, pauseButton, powerUpIcons);
+        SetTrashManager(trashManager, spawnY, containers, items, powerUpIcons);
         SetAll(ui, ("homeButtonX", homeX), ("viewButtonX", viewX), ("textX", textX), ("pauseButtonX", pauseX),
             ("tutorialButtonX", tutorialX), ("canvas", canvas.gameObject), ("pauseButton", pauseButton), ("ingameScore", score),
             ("dimm", dimm), ("container", bins),
@@ -144,8 +144,6 @@ public static class Scenes
     private static void BuildTutorial()
     {
         Transform canvas = MakeCanvas();
-        Transform textX = Make("TextX", canvas, -3.5f, 0f).transform, pauseX = Make("PauseButtonX", canvas, 4f, 0f).transform;
-        GameObject background = Picture("Background0", null);
 
         GameObject manager = Make("TutorialManager", null, 0f, 0f);
         TutorialManager tutorialManager = manager.AddComponent<TutorialManager>();
@@ -177,9 +175,8 @@ public static class Scenes
         Text("Overview", overview.transform, Overview, 0f, 2f);
         GameObject backToGame = Button("Back", canvas, 4f, -8f, ui.BackToGame, click, false);
 
-        Set(tutorialManager, "backgrounds", new[] { background });
         Set(switchingHandler, "containers", containers);
-        SetTrashManager(trashManager, spawnY, textX, pauseX, containers, items, pauseButton, powerUpIcons);
+        SetTrashManager(trashManager, spawnY, containers, items, powerUpIcons);
         SetAll(ui, ("centerText", tutorialTexts[0]), ("topText", tutorialTexts[1]), ("bottomText", tutorialTexts[2]),
             ("dimming", dimming), ("pauseButton", pauseButton), ("ingameScore", score), ("dimm", dimm), ("container", bins), ("items", items), ("infoButton", overviewButton),
             ("backToGameButton", backToGame), ("overview", overview), ("musicButtons", new[] { music }),
@@ -210,7 +207,6 @@ public static class Scenes
     {
         GameObject canvas = Make("Canvas", null, 0f, 0f);
         ((RectTransform)canvas.transform).rect = new Rect(0f, 0f, 1080f, 1920f);
-        canvas.AddComponent<Canvas>();
         return canvas.transform;
     }
 
@@ -226,14 +222,12 @@ public static class Scenes
         SetAll(audioManager, ("sounds", sounds), ("soundEffectsMixerGroup", effects), ("musicMixerGroup", music));
     }
 
-    private static void SetTrashManager(MonoBehaviour trashManager, Transform spawnY, Transform textX, Transform pauseX,
-        GameObject[] containers, GameObject items, GameObject pauseButton, GameObject[] powerUpIcons)
+    private static void SetTrashManager(MonoBehaviour trashManager, Transform spawnY, GameObject[] containers, GameObject items, GameObject[] powerUpIcons)
     {
         GameObject[] trash = Catalogue.Select(entry => Item(entry.Split(':')[0], entry.Split(':')[1], -1)).ToArray();
         GameObject[] powerUps = PowerUps.Select((p, i) => Item(p, null, i)).ToArray();
         SetAll(trashManager, ("trashPrefabs", trash), ("powerUpPrefabs", powerUps), ("parent", items.transform), ("spawnY", spawnY),
-            ("textX", textX), ("pauseButtonX", pauseX), ("bins", containers.Select(c => c.transform).ToArray()),
-            ("pauseButton", pauseButton), ("powerUpSprites", powerUpIcons));
+            ("bins", containers.Select(c => c.transform).ToArray()), ("powerUpSprites", powerUpIcons));
     }
 
     /// <summary>A trash item when type is given, else power-up number powerUp; kept as a prefab.</summary>

@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         public float x, y, z;
 
-        public Vector3(float x, float y, float z = 0f)
+        public Vector3(float x, float y, float z)
         {
             this.x = x;
             this.y = y;
@@ -44,21 +44,17 @@ namespace UnityEngine
 
     public struct Quaternion
     {
-        public float z;
-
         public static Quaternion identity => new Quaternion();
 
-        public static Quaternion Euler(float x, float y, float z) => new Quaternion { z = z };
+        public static Quaternion Euler(float x, float y, float z) => new Quaternion();
     }
 
     public struct Rect
     {
-        public float x, y, width, height;
+        public float width, height;
 
         public Rect(float x, float y, float width, float height)
         {
-            this.x = x;
-            this.y = y;
             this.width = width;
             this.height = height;
         }
@@ -255,9 +251,9 @@ namespace UnityEngine
         public bool overrideSorting;
     }
 
-    public class Collider2D : Behaviour
+    public abstract class Collider2D : Behaviour
     {
-        internal virtual bool Overlaps(Collider2D other) => false;
+        internal abstract bool Overlaps(Collider2D other);
     }
 
     public class BoxCollider2D : Collider2D

@@ -16,11 +16,7 @@ namespace UnityEngine.Audio
     {
         private readonly Dictionary<string, float> values = new Dictionary<string, float>();
 
-        public bool SetFloat(string name, float value)
-        {
-            values[name] = value;
-            return true;
-        }
+        public void SetFloat(string name, float value) => values[name] = value;
 
         public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
     }
