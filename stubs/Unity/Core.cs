@@ -235,15 +235,9 @@ namespace UnityEngine
         public bool loop;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
 
-        public void Play()
-        {
-            Console.WriteLine("sound: play " + clip?.name);
-        }
+        public void Play() => Console.WriteLine("sound: play " + clip?.name);
 
-        public void Stop()
-        {
-            Console.WriteLine("sound: stop " + clip?.name);
-        }
+        public void Stop() => Console.WriteLine("sound: stop " + clip?.name);
     }
 
     public class Canvas : Behaviour
