@@ -95,9 +95,15 @@ public class OfflineScoreManager : MonoBehaviour
             onError?.Invoke(error);  // Call the error callback
         }, (response) =>
         {
-            // The file is cleared only after the server accepts the upload; on error the entries
-            // stay on disk for the next attempt.
-            ClearOfflineScores();
+            // The uploaded entries are removed only after the server accepts the upload; on error
+            // they stay on disk for the next attempt. Scores appended while the request was in
+            // flight follow them and stay queued.
+            List<OfflineScoreEntry> remaining = LoadOfflineScores();
+            remaining.RemoveRange(0, Math.Min(scoreEntries.Count, remaining.Count));
+            if (remaining.Count == 0)
+                ClearOfflineScores();
+            else
+                SaveOfflineScores(remaining);
             onSuccess?.Invoke();  // Call the success callback
         });
     }

@@ -190,6 +190,7 @@ public class TrashManager : MonoBehaviour
     {
         // Also ends a running Hourglass, so its sprite and index stay until StartGame resets them.
         StopAllCoroutines(); // Stop all coroutines
+        audioManager.Stop("ticking"); // Stop the ticking sound of a cut-off Hourglass
 
         // Destroy all child of items in the game view
         foreach (Transform child in parent)

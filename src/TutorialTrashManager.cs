@@ -186,8 +186,9 @@ public class TutorialTrashManager : MonoBehaviour
     // Function to stop the game
     public void StopGame(string itemName, string correctBin, bool gameOverScreen = true)
     {
-        // Stop the trash spawning coroutine
+        // Stop the trash spawning coroutine, and the ticking of an hourglass it cuts off
         StopAllCoroutines();
+        audioManager.Stop("ticking");
 
         // Destroy trash objects belonging to the current game instance
         foreach (Transform child in parent)

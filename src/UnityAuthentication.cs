@@ -20,7 +20,12 @@ public class UnityAuthentication : MonoBehaviour
     private IEnumerator InitializeAndSignIn()
     {        
         // Initialize authentication
-        yield return UnityServices.InitializeAsync();
+        var initializeTask = UnityServices.InitializeAsync();
+
+        while (!initializeTask.IsCompleted)
+        {
+            yield return null; // Wait until the services are initialized
+        }
 
         // Loop until the player is successfully signed in
         while (!AuthenticationService.Instance.IsSignedIn)

@@ -121,13 +121,11 @@ public class UsernameHandler : MonoBehaviour
             {
                 // Puts the stored name back in the field so it never shows a rejected name.
                 usernameInputField.text = PlayerPrefs.GetString("Username"); // revert username if fails to set
-                SetUsernameUpdated(false);
             }
         }
         else
         {
             usernameInputField.text = PlayerPrefs.GetString("Username"); // revert username if fails to set
-            SetUsernameUpdated(false);
         }
     }
 

@@ -21,7 +21,7 @@ public class OnlineTests
     public void ScoresAreUploadedOnlineAndQueuedOffline()
     {
         using var game = new Session(withServer: true);
-        game.Do("wait 0.5", "offline", "click Settings", "type Username Offline1", "online", "click Home");
+        game.Do("wait 0.5", "offline", "click Settings", "type Username Offline1", "type Username Eco Hero", "online", "click Home");
         Assert.Equal(1, PlayerPrefs.GetInt("ChangeUsername"));
         game.PlayToGameOver(2);
         JsonElement entry = Board(game, "AllTime").EnumerateArray().Single();

@@ -51,6 +51,11 @@ public class PowerUpTests
         y = item.transform.position.y;
         game.Do("wait 0.5");
         Assert.Equal(2f * slow, y - item.transform.position.y, 0.02f);
+
+        // Home while an hourglass runs stops its ticking too.
+        game.Find<TrashManager>().ActivatePowerUp(1);
+        game.Do("click Pause", "click Home");
+        Assert.Equal(2, Regex.Matches(game.Output, "stop ticking").Count);
     }
 
     [Fact]

@@ -61,12 +61,15 @@ public class TutorialTests
         game.Do("click Music", "click Resume");
         Assert.Contains("mixer: Music Volume 0 dB, SoundEffects Volume -80 dB", game.Screen);
 
-        // No step of the script lets trash reach a wrong bin, so a duck is dropped on the recycling bin.
+        // No step of the script lets trash reach a wrong bin, so a duck is dropped on the recycling bin,
+        // while an hourglass runs.
+        game.Find<TutorialTrashManager>().ActivatePowerUp(1);
         game.Find<TutorialTrashManager>().InstantiateTrash(44, 0).SetMovementSpeed(5f);
         game.Do("wait 3");
         Assert.Contains("text Message \"RUBBER DUCK DID NOT FALL INTO GARBAGE BIN!\"", game.Screen);
         Assert.Contains("\"SCORE: 0\"", game.Screen);
         Assert.Contains("play gameOver", game.Output);
+        Assert.Contains("stop ticking", game.Output);
 
         game.Do("click Restart", "wait 4");
         Assert.DoesNotContain("button Restart", game.Screen);
