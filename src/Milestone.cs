@@ -64,7 +64,7 @@ public class Milestone : MonoBehaviour, IPointerClickHandler {
             SetIcon(this.state);
 
             // Total score 250 towards a milestone of 1000 shows "25.0%".
-            float value = ((float)totalScore / (float)this.milestoneScore) * 100f;
+            float value = ((float)totalScore / this.milestoneScore) * 100f;
 
             this.percentageText.text = value.ToString("0.0") + "%";
             this.scoreText.text = totalScore.ToString() + " / " + this.milestoneScore.ToString();

@@ -101,8 +101,7 @@ public class TrashManager : MonoBehaviour
             // the next tick recomputes from the curve, so halving never compounds.
             if (currentPowerUpIndex == 1)
             {
-                float hourglassSpawnRate = currentMovementSpeed * 0.5f;
-                currentMovementSpeed = hourglassSpawnRate;
+                currentMovementSpeed *= 0.5f;
             }
 
             // Random spawn position
