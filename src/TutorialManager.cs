@@ -114,8 +114,8 @@ public class TutorialManager : MonoBehaviour
     public void Score()
     {
         //play score sound
-        int randomScore = Random.Range(1, 21);
-        audioManager.Play("impact" + randomScore.ToString());
+        int randomIndex = Random.Range(1, 21);
+        audioManager.Play("impact" + randomIndex.ToString());
 
         //increase current score
         currentScore++;

@@ -396,11 +396,11 @@ public class UIManager : MonoBehaviour {
                 continue;
             }
 
-            float y = g.GetComponent<RectTransform>().rect.height;
+            float buttonHeight = g.GetComponent<RectTransform>().rect.height;
             // Each button moves down by its scaled height divided by the canvas height, times 28,
             // from the button above. Height 200, scale 1 and canvas 1920 give a step of about
             // 2.92.
-            g.transform.position = new Vector3(g.transform.position.x, prevY - y * localScale / height * 28f, 0f);
+            g.transform.position = new Vector3(g.transform.position.x, prevY - buttonHeight * localScale / height * 28f, 0f);
             prevY = g.transform.position.y;
         }
     }
